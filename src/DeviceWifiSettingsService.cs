@@ -75,9 +75,9 @@ namespace WifiSetupTool.Services
 
         private string GetStringForSSID(Dot11Ssid ssid)
         {
-            // Only the first SSIDLength bytes are decoded, as the buffer is fixed size; bytes
-            // above 127 do not survive ASCII decoding.
-            return Encoding.ASCII.GetString(ssid.SSID, 0, (int)ssid.SSIDLength);
+            // Only the first SSIDLength bytes are decoded, as the buffer is fixed size; they are
+            // read as UTF-8, so names beyond ASCII keep their characters.
+            return Encoding.UTF8.GetString(ssid.SSID, 0, (int)ssid.SSIDLength);
         }
 
 		private void FetchWirelessNetworksFromClientPC()
@@ -95,6 +95,8 @@ namespace WifiSetupTool.Services
                     // Initialized so the code below can still read its SSID and BSSID when
                     // CurrentConnection throws for an unconnected interface.
                     WlanConnectionAttributes conn = new WlanConnectionAttributes();
+                    conn.wlanAssociationAttributes.dot11Ssid.SSID = new byte[32];
+                    conn.wlanAssociationAttributes.dot11Bssid = new byte[6];
                     try
                     {
                         conn = wlanIface.CurrentConnection;
@@ -115,9 +117,9 @@ namespace WifiSetupTool.Services
                         Log.Info(string.Format("Wireless network found. [SSID: {0}] [Security: {1}] [Encryption: {2}]", GetStringForSSID(network.dot11Ssid), network.dot11DefaultAuthAlgorithm.ToString(), network.dot11DefaultCipherAlgorithm.ToString()));
                     }
 
-                    // This walks the whole dictionary once per interface, so with more than one
-                    // interface, networks seen on an earlier interface are added to AccessPoints
-                    // again.
+                    // This walks the whole dictionary once per interface, so AccessPoints is cleared
+                    // first, else networks seen on an earlier interface would be added again.
+                    AccessPoints.Clear();
                     foreach (KeyValuePair<string, Jalrovik.CSharp.Common.Helpers.Wlan.WlanAvailableNetwork> nw in networks)
                     {
                         // CurrentAccessPoint is set only when an SSID matches the connected one;
@@ -200,11 +202,9 @@ namespace WifiSetupTool.Services
                         wifiResponse = deviceSettingsService.get_wifi_access_point_information(wifiRequest);
                         if (wifiResponse.result == (RESULT_CODE_TYPE)RESULT_CODE.RESULT_OK)
                         {
-                            // The list is handed to the UI thread and parsed there later, so it
-                            // may still be empty when the event below fires; the lambda also
-                            // captures the loop variable, which the next attempt would overwrite
-                            // if the loop continued, but the loop stops on the first OK result.
-                            Application.Current.Dispatcher.BeginInvoke(
+                            // The list is parsed on the UI thread, and this thread waits for it,
+                            // so the list is filled before the event below fires.
+                            Application.Current.Dispatcher.Invoke(
                                 new Action(() =>
                                 {
                                     //
@@ -250,8 +250,8 @@ namespace WifiSetupTool.Services
             Log.Info(string.Format("AccessPoints found: {0}", AccessPoints.Count));
 			
 			// Raised on every path after the token check, including after an exception, so
-			// listeners always get a reply; the list passed is the same instance this service
-			// keeps filling.
+			// listeners always get a reply; the list passed is the same instance as
+			// AccessPoints.
 			if(WirelessNetworkListDiscoverComplete != null)
 			{
 				WirelessNetworkListDiscoverComplete(this, new FoundWirelessNetworkListArgs(AccessPoints));

@@ -49,18 +49,18 @@ namespace Jalrovik.CSharp.Common.Helpers.Wlan
         public Dot11CipherAlgorithm dot11DefaultCipherAlgorithm;
     }
 
-    public class WlanAssociationAttributes
+    public struct WlanAssociationAttributes
     {
-        public Dot11Ssid dot11Ssid = new Dot11Ssid { SSID = new byte[32] };
-        public byte[] dot11Bssid = new byte[6];
+        public Dot11Ssid dot11Ssid;
+        public byte[] dot11Bssid;
     }
 
     /// <summary>
-    /// A new instance reads as no connection: an empty SSID and a BSSID of six zero bytes.
+    /// A struct as the adapter gives it: a default instance holds no SSID or BSSID arrays.
     /// </summary>
-    public class WlanConnectionAttributes
+    public struct WlanConnectionAttributes
     {
-        public WlanAssociationAttributes wlanAssociationAttributes = new WlanAssociationAttributes();
+        public WlanAssociationAttributes wlanAssociationAttributes;
     }
 
     public class WlanClient
@@ -103,6 +103,7 @@ namespace Jalrovik.CSharp.Common.Helpers.Wlan
                 {
                     WlanConnectionAttributes connection = new WlanConnectionAttributes();
                     connection.wlanAssociationAttributes.dot11Ssid = network.dot11Ssid;
+                    connection.wlanAssociationAttributes.dot11Bssid = new byte[6];
                     for (int i = 0; i < 6; i++)
                     {
                         connection.wlanAssociationAttributes.dot11Bssid[i] = Convert.ToByte(fields[4].Substring(2 * i, 2), 16);
@@ -120,7 +121,7 @@ namespace Jalrovik.CSharp.Common.Helpers.Wlan
         public class WlanInterface
         {
             internal readonly List<WlanAvailableNetwork> Networks = new List<WlanAvailableNetwork>();
-            internal WlanConnectionAttributes Connection;
+            internal WlanConnectionAttributes? Connection;
 
             internal WlanInterface(string name)
             {
@@ -140,7 +141,7 @@ namespace Jalrovik.CSharp.Common.Helpers.Wlan
                     {
                         throw new Win32Exception(0x139F, "The group or resource is not in the correct state to perform the requested operation.");
                     }
-                    return Connection;
+                    return Connection.Value;
                 }
             }
 

@@ -11,11 +11,11 @@ namespace HelperClasses
     {
         /// <summary>
         /// A network the PC's adapter reported: the SSID is its first SSIDLength bytes read as
-        /// ASCII, security and encryption the names of its default algorithms.
+        /// UTF-8, security and encryption the names of its default algorithms.
         /// </summary>
         public AccessPoint(string bssid, WlanAvailableNetwork network)
             : this(bssid,
-                   Encoding.ASCII.GetString(network.dot11Ssid.SSID, 0, (int)network.dot11Ssid.SSIDLength),
+                   Encoding.UTF8.GetString(network.dot11Ssid.SSID, 0, (int)network.dot11Ssid.SSIDLength),
                    network,
                    network.dot11DefaultAuthAlgorithm.ToString(),
                    network.dot11DefaultCipherAlgorithm.ToString())
