@@ -90,7 +90,7 @@ namespace WifiSetupTool.Services
 				WlanClient wlanClient = new WlanClient();
 				foreach (WlanClient.WlanInterface wlanIface in wlanClient.Interfaces)
 				{
-                    Jalrovik.CSharp.Common.Helpers.Wlan.WlanAvailableNetwork[] wlanBssEntries = wlanIface.GetAvailableNetworkList(Jalrovik.CSharp.Common.Helpers.Wlan.WlanGetAvailableNetworkFlags.None);
+                    WlanAvailableNetwork[] wlanBssEntries = wlanIface.GetAvailableNetworkList(WlanGetAvailableNetworkFlags.None);
 
                     // Initialized so the code below can still read its SSID and BSSID when
                     // CurrentConnection throws for an unconnected interface.
@@ -108,7 +108,7 @@ namespace WifiSetupTool.Services
                         Log.Error(ex.Message);
                     }
 
-                    foreach (Jalrovik.CSharp.Common.Helpers.Wlan.WlanAvailableNetwork network in wlanBssEntries)
+                    foreach (WlanAvailableNetwork network in wlanBssEntries)
                     {
                         // Keyed by SSID, so several access points with the same name collapse to
                         // the last one reported; the dictionary also lives across interfaces, so
@@ -120,7 +120,7 @@ namespace WifiSetupTool.Services
                     // This walks the whole dictionary once per interface, so AccessPoints is cleared
                     // first, else networks seen on an earlier interface would be added again.
                     AccessPoints.Clear();
-                    foreach (KeyValuePair<string, Jalrovik.CSharp.Common.Helpers.Wlan.WlanAvailableNetwork> nw in networks)
+                    foreach (KeyValuePair<string, WlanAvailableNetwork> nw in networks)
                     {
                         // CurrentAccessPoint is set only when an SSID matches the connected one;
                         // otherwise it keeps its earlier value, null after construction.
@@ -265,7 +265,7 @@ namespace WifiSetupTool.Services
         // Then output the values
         //
 
-        private void ParseWiFiInformation(Jalrovik.CSharp.Common.Services.DeviceSettings.WIFI_ACCESS_POINT_INFORMATION_ENTRY[] wifiEntries)
+        private void ParseWiFiInformation(WIFI_ACCESS_POINT_INFORMATION_ENTRY[] wifiEntries)
         {
             Log.Info(">>>>> ParseWiFiInformation()");            
             AccessPoint ap = null;
