@@ -64,13 +64,13 @@ namespace WifiSetupTool.Services
         private string GetStringForBSSID(byte[] bytes)
         {
             int length = bytes.Length;
-            string[] tmp = new string[length];
+            string[] hexBytes = new string[length];
             for (int i = 0; i < length; ++i)
             {
-                tmp[i] = bytes[i].ToString("x2"); // Lower-case hexadecimal
+                hexBytes[i] = bytes[i].ToString("x2"); // Lower-case hexadecimal
             }
 
-            return string.Join("", tmp);
+            return string.Join("", hexBytes);
         }
 
         private string GetStringForSSID(Dot11Ssid ssid)
@@ -90,7 +90,7 @@ namespace WifiSetupTool.Services
 				WlanClient wlanClient = new WlanClient();
 				foreach (WlanClient.WlanInterface wlanIface in wlanClient.Interfaces)
 				{
-                    WlanAvailableNetwork[] wlanBssEntries = wlanIface.GetAvailableNetworkList(WlanGetAvailableNetworkFlags.None);
+                    WlanAvailableNetwork[] availableNetworks = wlanIface.GetAvailableNetworkList(WlanGetAvailableNetworkFlags.None);
 
                     // Initialized so the code below can still read its SSID and BSSID when
                     // CurrentConnection throws for an unconnected interface.
@@ -108,7 +108,7 @@ namespace WifiSetupTool.Services
                         Log.Error(ex.Message);
                     }
 
-                    foreach (WlanAvailableNetwork network in wlanBssEntries)
+                    foreach (WlanAvailableNetwork network in availableNetworks)
                     {
                         // Keyed by SSID, so several access points with the same name collapse to
                         // the last one reported; the dictionary also lives across interfaces, so
