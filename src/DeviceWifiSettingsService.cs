@@ -281,7 +281,7 @@ namespace WifiSetupTool.Services
                 ap = new AccessPoint(wifiEntry.bssid, wifiEntry.ssid, wlanAvailableNetwork, authentication, encryption);
                 AccessPoints.Add(ap);
                 Log.Info(string.Format("[SSID: {0}], [Security: {1}], [Encryption: {2}], [BSSID: {3}]",
-                                    ap.SSID, ap.Security.ToString(), ap.Encryption.ToString(), ap.BSSID));
+                                    ap.SSID, ap.Security, ap.Encryption, ap.BSSID));
             }
             Log.Info("<<<<< ParseWiFiInformation()");
         }
